@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace DataSyncCommon
 {
@@ -10,7 +11,7 @@ namespace DataSyncCommon
         /// <summary>
         /// 程序目录，以路径分隔符结尾；缓存文件都放在它下面
         /// </summary>
-        private static string _BasePath = AppDomain.CurrentDomain.BaseDirectory;
+        private static string _BasePath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
         public static string BasePath
         {
             get { return _BasePath; }

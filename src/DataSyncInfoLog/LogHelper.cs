@@ -32,7 +32,7 @@ namespace DataSyncInfoLog
         public static void Write(LogType type, string message)
         {
             string folder = type == LogType.BUG ? BugLogFolder : DebugLogFolder;
-            string path = AppDomain.CurrentDomain.BaseDirectory + folder + "\\" + DateTime.Now.ToString("yyyyMMdd") + ".log";
+            string path = AppDomain.CurrentDomain.BaseDirectory + "\\" + folder + "\\" + DateTime.Now.ToString("yyyyMMdd") + ".log";
             string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + type.ToString() + "] " + message + Environment.NewLine;
             lock (objLog)
             {

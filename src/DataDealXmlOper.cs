@@ -36,9 +36,8 @@ namespace DataSyncDealXml
         /// </summary>
         public static object objSyn = new object();//同步xml锁
         /// <summary>
-        /// Guards the per-client temp sync cache file. SaveTempSyncDataCacheFile and
-        /// DeleteTempSyncDataCacheFile take this lock, while ReadTempSyncDataCacheFile takes
-        /// objSyn.
+        /// Guards the per-client temp sync cache file. SaveTempSyncDataCacheFile,
+        /// DeleteTempSyncDataCacheFile and ReadTempSyncDataCacheFile take this lock.
         /// </summary>
         public static object objTmpSyn = new object();//临时同步缓存
         private static object objtotalCount = new object();//总计数锁
@@ -135,10 +134,10 @@ namespace DataSyncDealXml
         private static Byte CurrentErrorDataXmlIndex = 0;
 
         /// <summary>
-        /// Starts at 1 rather than -1, so the first call to GetCurrentErrorDataXmlIndex goes
-        /// straight to the modulo branch.
+        /// -1 means no error slot has been handed out yet. The first GetCurrentErrorDataXmlIndex
+        /// call turns it into 0.
         /// </summary>
-        private static int LastErrorDataXmlIndex = 1;
+        private static int LastErrorDataXmlIndex = -1;
 
 
 
@@ -246,8 +245,7 @@ namespace DataSyncDealXml
         /// </summary>
         public static string LastErrorDataXml
         {
-            // The result has the form "<n>.SyncData" and carries no ".xml" suffix.
-            get { return LastErrorDataXmlIndex.ToString() + ".SyncData"; }
+            get { return LastErrorDataXmlIndex.ToString() + ".ErrorData.xml"; }
         }
 
         /// <summary>
@@ -439,8 +437,7 @@ namespace DataSyncDealXml
             {
                 CurrentErrorDataXmlIndex = 0;
             }
-            // LastErrorDataXmlIndex starts at 1 and is only assigned here, so this method goes to
-            // the else branch.
+            // On the first call the "last" slot is set to 0, the same as the slot being returned.
             if (LastErrorDataXmlIndex == -1)
             {
                 LastErrorDataXmlIndex = 0;
@@ -659,11 +656,11 @@ namespace DataSyncDealXml
                     {
                         string id = "";
                         ClientToServerData data = null;
-                        // Keys are expected as "<prefix>:<id>". The first key without a ':' stops
-                        // the loop, and every later entry is left out of the file.
+                        // Keys are expected as "<prefix>:<id>". A key without a ':' is passed over,
+                        // and the later entries are still written.
                         string[] keys = datas.Keys[i].Split(':');
                         if (keys.Length < 2)
-                            break;
+                            continue;
                         id = keys[1];
                         data = datas.Values[i];
                         XmlElement xmlNode = xmlDoc.CreateElement(DataDealXmlOper.xmlNode);
@@ -1040,8 +1037,8 @@ namespace DataSyncDealXml
         }
 
         /// <summary>
-        /// Deletes the split file with the latest timestamp in its name. GetSplitCacheDataXml reads
-        /// the one with the earliest timestamp.
+        /// Deletes the split file with the earliest timestamp in its name, the one
+        /// GetSplitCacheDataXml reads.
         /// </summary>
         public static void DeleteFirstSplitCacheDataFile()
         {
@@ -1055,7 +1052,7 @@ namespace DataSyncDealXml
             {
                 return;
             }
-            files = files.OrderByDescending(t =>
+            files = files.OrderBy(t =>
             {
                 // "CacheSplit.xml" minus ".xml" leaves the 10-character prefix, and the rest of
                 // the name up to ".xml" is the timestamp.
@@ -1092,7 +1089,7 @@ namespace DataSyncDealXml
         {
             // Reads the per-client temp file, which is a BinaryFormatter list. A missing file or a
             // read error both return an empty list, never null.
-            lock (objSyn)
+            lock (objTmpSyn)
             {
                 try
                 {
@@ -2712,6 +2709,7 @@ namespace DataSyncDealXml
                 //加载xml的document
 				if(xmlHelper.Doc==null)
 				{
+					xmlHelper.Doc = new XmlDocument();
 					xmlHelper.Doc.LoadXml(FileHelper.LoadBinaryFile<string>(xmlHelper.XmlPath));
 				}
                  

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using DataSyncCommon;
 using DataSyncContracts.DataContracts;
 using Xunit;
@@ -23,6 +24,22 @@ namespace DataSyncDealXml.Tests
                     Directory.Delete(path, true);
                 }
             }
+        }
+
+        /// <summary>
+        /// A path under the program folder.
+        /// </summary>
+        protected static string Under(string relative)
+        {
+            return BaseInfo.BasePath + relative;
+        }
+
+        /// <summary>
+        /// Lets the next write get a later LastWriteTime, which the readers order by.
+        /// </summary>
+        protected static void Tick()
+        {
+            Thread.Sleep(30);
         }
 
         protected static ClientToServerData Sql(string sql)

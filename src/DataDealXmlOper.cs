@@ -749,9 +749,12 @@ namespace DataSyncDealXml
             }
             catch (Exception ex)
             {
-                // On any failure, 0.ErrorData.xml is recreated empty with count 0. This replaces
-                // whatever that file held.
-                CreateErrorXML();
+                // On any failure, 0.ErrorData.xml is created empty with count 0 when it is
+                // missing. A file that is already there keeps its rows.
+                if (!File.Exists(XMLHelper.GetPath(xmlFoldName, "0." + errorDataXml)))
+                {
+                    CreateErrorXML();
+                }
                 Util.ThrowErrorMessag(ex);
             }
         }

@@ -110,16 +110,49 @@ namespace DataSyncDealXml.Tests
         [Fact]
         public void LastErrorDataXmlNamesTheErrorFileBeforeTheNewest()
         {
-            // A fresh domain starts the slot counters as a new program run does.
+            Assert.Equal("0.ErrorData.xml 0.ErrorData.xml 1.ErrorData.xml", InFreshDomain(ReadThreeErrorSlots, "last"));
+        }
+
+        [Fact]
+        public void FailedAppendToAMissingSlotKeepsTheRowsOfSlotZero()
+        {
+            Directory.CreateDirectory(Under("DataXml"));
+
+            Assert.Equal("NullReferenceException", InFreshDomain(AppendToSlotZeroThenToMissingSlotOne, "failure"));
+
+            var doc = new XmlDocument();
+            doc.Load(Under("DataXml\\0.ErrorData.xml"));
+            Assert.Equal(new[] { "7" }, doc.GetElementsByTagName("Data").Cast<XmlElement>().Select(e => e.GetAttribute("id")));
+        }
+
+        /// <summary>
+        /// A fresh domain starts the slot counters as a new program run does.
+        /// </summary>
+        private static object InFreshDomain(CrossAppDomainDelegate calls, string result)
+        {
             AppDomain domain = AppDomain.CreateDomain("fresh", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                domain.DoCallBack(ReadThreeErrorSlots);
-                Assert.Equal("0.ErrorData.xml 0.ErrorData.xml 1.ErrorData.xml", domain.GetData("last"));
+                domain.DoCallBack(calls);
+                return domain.GetData(result);
             }
             finally
             {
                 AppDomain.Unload(domain);
+            }
+        }
+
+        private static void AppendToSlotZeroThenToMissingSlotOne()
+        {
+            DataDealXmlOper.CreateErrorXML();
+            DataDealXmlOper.AddDataToErrorDataXml(Sql("insert a"), "7");
+            try
+            {
+                DataDealXmlOper.AddDataToErrorDataXml(Sql("insert b"), "8");
+            }
+            catch (Exception ex)
+            {
+                AppDomain.CurrentDomain.SetData("failure", ex.GetType().Name);
             }
         }
 

@@ -397,13 +397,16 @@ namespace DataSyncDealXml
         {
             // Returns the slot to write now and prepares the next one. After slot 4 the next call
             // returns 0 and overwrites the oldest file.
-            byte index = CurrentCacheDataXmlIndex;
-            CurrentCacheDataXmlIndex = (byte)(CurrentCacheDataXmlIndex + 1);
-            if (CurrentCacheDataXmlIndex == MaxConfigFileNum)
+            lock (objCache)
             {
-                CurrentCacheDataXmlIndex = 0;
+                byte index = CurrentCacheDataXmlIndex;
+                CurrentCacheDataXmlIndex = (byte)(CurrentCacheDataXmlIndex + 1);
+                if (CurrentCacheDataXmlIndex == MaxConfigFileNum)
+                {
+                    CurrentCacheDataXmlIndex = 0;
+                }
+                return index;
             }
-            return index;
         }
 
         /// <summary>
@@ -413,13 +416,16 @@ namespace DataSyncDealXml
         private static byte GetCurrentCacheDisconnectXmlIndex()
         {
             // Same rotation over five disconnect cache files.
-            byte index = CurrentCacheDisconnectXmlIndex;
-            CurrentCacheDisconnectXmlIndex = (byte)(CurrentCacheDisconnectXmlIndex + 1);
-            if (CurrentCacheDisconnectXmlIndex == MaxConfigFileNum)
+            lock (objDisConnect)
             {
-                CurrentCacheDisconnectXmlIndex = 0;
+                byte index = CurrentCacheDisconnectXmlIndex;
+                CurrentCacheDisconnectXmlIndex = (byte)(CurrentCacheDisconnectXmlIndex + 1);
+                if (CurrentCacheDisconnectXmlIndex == MaxConfigFileNum)
+                {
+                    CurrentCacheDisconnectXmlIndex = 0;
+                }
+                return index;
             }
-            return index;
         }
 
 
@@ -560,14 +566,16 @@ namespace DataSyncDealXml
                     #endregion
                    
                     //二进制序列化
-                    StreamWriter sw = new StreamWriter(path);
-                    // StreamWriter(path) truncates an existing file, so each call replaces the
-                    // whole file with the current snapshot.
-                    BinaryFormatter bf = new BinaryFormatter();
-                    bf.Serialize(sw.BaseStream, datas);                     
-                    // Closing the writer also flushes and closes the base stream that the
-                    // formatter wrote to.
-                    sw.Close();
+                    using (StreamWriter sw = new StreamWriter(path))
+                    {
+                        // StreamWriter(path) truncates an existing file, so each call replaces the
+                        // whole file with the current snapshot.
+                        BinaryFormatter bf = new BinaryFormatter();
+                        bf.Serialize(sw.BaseStream, datas);
+                        // Closing the writer also flushes and closes the base stream that the
+                        // formatter wrote to.
+                        sw.Close();
+                    }
                 }
             }
         }
@@ -1723,6 +1731,7 @@ namespace DataSyncDealXml
                     //加载xml的document
 					if(xmlHelper.Doc==null)
 					{
+						xmlHelper.Doc = new XmlDocument();
 						xmlHelper.Doc.LoadXml(FileHelper.LoadBinaryFile<string>(xmlHelper.XmlPath));
 					}
 					
@@ -2089,8 +2098,8 @@ namespace DataSyncDealXml
                 }
             }
             // History names are "SyncData<ip>-<timestamp>.xml". The 18-digit timestamp after '-'
-            // is parsed as a double and sorted newest first.
-            result = result.OrderByDescending(t => double.Parse(t.Name.Remove(t.Name.Length - DataDealXmlOper.xmlType.Length).Split('-')[1])).ToList();
+            // is parsed as a ulong, which holds all 18 digits, and sorted newest first.
+            result = result.OrderByDescending(t => ulong.Parse(t.Name.Remove(t.Name.Length - DataDealXmlOper.xmlType.Length).Split('-')[1])).ToList();
 
             return result;
         }
@@ -2173,10 +2182,12 @@ namespace DataSyncDealXml
             {
                 // The file must hold a BinaryFormatter List<ClientToServerData>, as written by the
                 // sync cache code.
-                StreamReader sr = new StreamReader(path);
-                BinaryFormatter binaryFormatter = new BinaryFormatter();
-                sqlData = (List<ClientToServerData>)(binaryFormatter.Deserialize(sr.BaseStream));
-                sr.Close();
+                using (StreamReader sr = new StreamReader(path))
+                {
+                    BinaryFormatter binaryFormatter = new BinaryFormatter();
+                    sqlData = (List<ClientToServerData>)(binaryFormatter.Deserialize(sr.BaseStream));
+                    sr.Close();
+                }
             }
             catch (Exception ex)
             {

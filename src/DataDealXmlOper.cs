@@ -964,7 +964,7 @@ namespace DataSyncDealXml
 
                     FileInfo[] files = dirs.GetFiles("*.ErrorData.xml");
                     // Order is by LastWriteTime, newest first.
-                    files = files.OrderByDescending(CompareFileCreateTime).ToArray();
+                    files = files.OrderByDescending(GetLastWriteTime).ToArray();
                     foreach (FileInfo file in files)
                     {
                         try
@@ -1290,7 +1290,7 @@ namespace DataSyncDealXml
                     {
                         // The most recently written current file is tried first. The loop stops
                         // after the first one handled without an exception.
-                        curR = curR.OrderByDescending(CompareFileCreateTime).ToArray();
+                        curR = curR.OrderByDescending(GetLastWriteTime).ToArray();
                         foreach (FileInfo fir in curR)
                         {
                             try
@@ -1647,7 +1647,7 @@ namespace DataSyncDealXml
             // The pattern is "*." + name. For TotalCount it matches "0.TotalCount.txt" to
             // "4.TotalCount.txt" and "Backup.TotalCount.txt".
             FileInfo[] files = dirs.GetFiles(("*." + getTxt[0]));
-            files = files.OrderByDescending(CompareFileCreateTime).ToArray();
+            files = files.OrderByDescending(GetLastWriteTime).ToArray();
 
             foreach (FileInfo item in files)
             {
@@ -1788,7 +1788,7 @@ namespace DataSyncDealXml
             // Matches every name ending in ErrorData.xml under DataXml, numbered and Backup.
             // alike.
             FileInfo[] files = dirs.GetFiles("*" + errorDataXml);
-            files = files.OrderByDescending(CompareFileCreateTime).ToArray();
+            files = files.OrderByDescending(GetLastWriteTime).ToArray();
 
             foreach (FileInfo item in files)
             {
@@ -1910,7 +1910,7 @@ namespace DataSyncDealXml
             DirectoryInfo dirs = new DirectoryInfo(folderPath);
             // "*CacheData.xml" matches the numbered slots and Backup.CacheData.xml.
             FileInfo[] FirstR = dirs.GetFiles("*" + cacheDataXml);
-            FirstR = FirstR.OrderByDescending(CompareFileCreateTime).ToArray();
+            FirstR = FirstR.OrderByDescending(GetLastWriteTime).ToArray();
             SortedList<string, ClientToServerData> datas = new SortedList<string, ClientToServerData>();
             // The newest file by write time that deserializes wins. If none do, the list is empty.
             foreach (FileInfo item in FirstR)
@@ -1939,9 +1939,8 @@ namespace DataSyncDealXml
         /// </summary>
         /// <param name="fi"></param>
         /// <returns></returns>
-        private static DateTime CompareFileCreateTime(FileInfo fi)
+        private static DateTime GetLastWriteTime(FileInfo fi)
         {
-            // Ordering by LastWriteTime, despite the method name.
             return fi.LastWriteTime;
         }
 
@@ -2048,7 +2047,7 @@ namespace DataSyncDealXml
             {
                 result.Add(item);
             }
-            result = result.OrderByDescending(CompareFileCreateTime).ToList();
+            result = result.OrderByDescending(GetLastWriteTime).ToList();
 
             return result;
         }
@@ -2074,7 +2073,7 @@ namespace DataSyncDealXml
                     result.Add(item);
                 }
             }
-            result = result.OrderByDescending(CompareFileCreateTime).ToList();
+            result = result.OrderByDescending(GetLastWriteTime).ToList();
 
             return result;
         }
@@ -2276,7 +2275,7 @@ namespace DataSyncDealXml
             DirectoryInfo dirs = new DirectoryInfo(folderPath);
             // Matches numbered disconnect slots and Backup.CacheDisconnect.xml.
             FileInfo[] FirstR = dirs.GetFiles("*" + cacheDisconnectXml);
-            FirstR = FirstR.OrderByDescending(CompareFileCreateTime).ToArray();
+            FirstR = FirstR.OrderByDescending(GetLastWriteTime).ToArray();
             SortedList<string, ClientToServerData> datas = new SortedList<string, ClientToServerData>();
             foreach (FileInfo item in FirstR)
             {
@@ -2523,7 +2522,7 @@ namespace DataSyncDealXml
             DirectoryInfo dirs = new DirectoryInfo(folderPath);
 
             FileInfo[] fileInfos = dirs.GetFiles("*" + errorDataXml);
-            fileInfos = fileInfos.OrderByDescending(CompareFileCreateTime).ToArray();
+            fileInfos = fileInfos.OrderByDescending(GetLastWriteTime).ToArray();
             // Files are taken newest write first. The break after a successful file means only
             // that file's rows are returned.
             foreach (FileInfo fileInfo in fileInfos)
@@ -2826,7 +2825,7 @@ namespace DataSyncDealXml
                     string folderPath = BaseInfo.BasePath + xmlFoldName;
                     DirectoryInfo dirs = new DirectoryInfo(folderPath);
                     FileInfo[] files = dirs.GetFiles("*" + errorDataXml);
-                    files = files.OrderByDescending(CompareFileCreateTime).ToArray();
+                    files = files.OrderByDescending(GetLastWriteTime).ToArray();
                     foreach (FileInfo file in files)
                     {
                         try

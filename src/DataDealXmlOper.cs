@@ -2881,7 +2881,7 @@ namespace DataSyncDealXml
         /// <param name="clientData"></param>
         public static void UpdateDisConnectFoldXmlValue(string id, ClientToServerData clientData,string path)
         {
-            UpdateNode1(xmlNode, xmlNodeAtrrID, id, path, clientData);
+            UpdateNodeValue(xmlNode, xmlNodeAtrrID, id, path, clientData);
         }
 
         /// <summary>
@@ -2893,7 +2893,7 @@ namespace DataSyncDealXml
         /// <param name="path"></param>
         /// <param name="clientData"></param>
         /// <returns></returns>
-        private static bool UpdateNode1(string currentNodeName, string atrributeName, string atrributeValue, string path, ClientToServerData clientData)
+        private static bool UpdateNodeValue(string currentNodeName, string atrributeName, string atrributeValue, string path, ClientToServerData clientData)
         {
             lock (objDisConFoldDatas)
             {

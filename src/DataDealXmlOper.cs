@@ -1250,12 +1250,12 @@ namespace DataSyncDealXml
                     DirectoryInfo dirs = new DirectoryInfo(backupFolderName);
                     // Matches only the numbered current files ("<n>.SyncData<ip>.xml"), not the
                     // timestamped history files.
-                    FileInfo[] curR = dirs.GetFiles(("*." + synDataXml + ip + xmlType));
+                    FileInfo[] currentFiles = dirs.GetFiles(("*." + synDataXml + ip + xmlType));
 
                     #region 如果为空，则新建目标xml
                     // With no current file yet, one is created with this record, and count is
                     // written as given rather than incremented.
-                    if (curR.Length == 0)
+                    if (currentFiles.Length == 0)
                     {
                         XMLHelper xmlHelper = new XMLHelper(currentFile, path);
                         if (!File.Exists(xmlHelper.XmlPath))
@@ -1290,26 +1290,26 @@ namespace DataSyncDealXml
                     {
                         // The most recently written current file is tried first. The loop stops
                         // after the first one handled without an exception.
-                        curR = curR.OrderByDescending(GetLastWriteTime).ToArray();
-                        foreach (FileInfo fir in curR)
+                        currentFiles = currentFiles.OrderByDescending(GetLastWriteTime).ToArray();
+                        foreach (FileInfo currentFileInfo in currentFiles)
                         {
                             try
                             {
                                 #region 存储历史缓存
                                 FileHelper fileHelper = new FileHelper();
-                                if (File.Exists(fir.FullName) &&
-                                    fileHelper.GetFileSize(fir.FullName) >= 1048576) //文件大于1M的时候同步完成
+                                if (File.Exists(currentFileInfo.FullName) &&
+                                    fileHelper.GetFileSize(currentFileInfo.FullName) >= 1048576) //文件大于1M的时候同步完成
                                 {
                                     #region 重命名文件 创建备份
-                                    if (File.Exists(fir.FullName))
+                                    if (File.Exists(currentFileInfo.FullName))
                                     {
-                                        fileHelper.RenameFile(fir.FullName, fileName);
+                                        fileHelper.RenameFile(currentFileInfo.FullName, fileName);
                                     }
                                     #endregion
                                 }
                                 #endregion
 
-                                XMLHelper xmlHelper = new XMLHelper(fir.Name, path);
+                                XMLHelper xmlHelper = new XMLHelper(currentFileInfo.Name, path);
                                 #region 历史缓存存储
                                 // The file may have just been renamed away, so it is recreated
                                 // with an empty root before the append.
@@ -1334,7 +1334,7 @@ namespace DataSyncDealXml
                                 dicRootAttrVal.Add(xmlNodeAtrrCount, count.ToString());
 
                                 xmlHelper.UpdateNode(xmlRootNode, dicRootAttrVal);
-                                // The result is saved to the newly rotated slot name, not to fir.
+                                // The result is saved to the newly rotated slot name, not to the file read.
                                 // Every append therefore writes a new numbered file that carries
                                 // all earlier nodes.
                                 xmlHelper.Doc.Save(currentFileName);
@@ -1909,11 +1909,11 @@ namespace DataSyncDealXml
             string folderPath = BaseInfo.BasePath + xmlFoldName;
             DirectoryInfo dirs = new DirectoryInfo(folderPath);
             // "*CacheData.xml" matches the numbered slots and Backup.CacheData.xml.
-            FileInfo[] FirstR = dirs.GetFiles("*" + cacheDataXml);
-            FirstR = FirstR.OrderByDescending(GetLastWriteTime).ToArray();
+            FileInfo[] files = dirs.GetFiles("*" + cacheDataXml);
+            files = files.OrderByDescending(GetLastWriteTime).ToArray();
             SortedList<string, ClientToServerData> datas = new SortedList<string, ClientToServerData>();
             // The newest file by write time that deserializes wins. If none do, the list is empty.
-            foreach (FileInfo item in FirstR)
+            foreach (FileInfo item in files)
             {
                 try
                 {
@@ -2274,10 +2274,10 @@ namespace DataSyncDealXml
             string folderPath = BaseInfo.BasePath + xmlFoldName;
             DirectoryInfo dirs = new DirectoryInfo(folderPath);
             // Matches numbered disconnect slots and Backup.CacheDisconnect.xml.
-            FileInfo[] FirstR = dirs.GetFiles("*" + cacheDisconnectXml);
-            FirstR = FirstR.OrderByDescending(GetLastWriteTime).ToArray();
+            FileInfo[] files = dirs.GetFiles("*" + cacheDisconnectXml);
+            files = files.OrderByDescending(GetLastWriteTime).ToArray();
             SortedList<string, ClientToServerData> datas = new SortedList<string, ClientToServerData>();
-            foreach (FileInfo item in FirstR)
+            foreach (FileInfo item in files)
             {
                 try
                 {

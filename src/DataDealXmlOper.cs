@@ -607,7 +607,7 @@ namespace DataSyncDealXml
                     // The split file name is "CacheSplit" + 18-digit timestamp + ".xml".
                     // GetSplitCacheDataXml and DeleteFirstSplitCacheDataFile parse those 18 digits
                     // back by stripping the 10-character "CacheSplit" prefix.
-                    fileInfo.MoveTo((folderPath + "CacheSplitXml\\CacheSplit" + DateTime.Now.ToString("yyyyMMddHHmmssffff") + DataDealXmlOper.xmlType));
+                    fileInfo.MoveTo(folderPath + "CacheSplitXml\\CacheSplit" + DateTime.Now.ToString("yyyyMMddHHmmssffff") + DataDealXmlOper.xmlType);
                     // Tells the caller the snapshot is now in CacheSplitXml and the numbered cache
                     // slot no longer holds it.
                     hasMove = true;
@@ -656,21 +656,18 @@ namespace DataSyncDealXml
                     xmlDoc.AppendChild(rootNode);
 
                     //SortedList缓存数据按节点存储
-                    int count = 0;
                     // The loop walks the SortedList in key order by index, so nodes are written
                     // sorted by key.
-                    count = datas.Count;
+                    int count = datas.Count;
                     for (int i = 0; i < count; i++)
                     {
-                        string id = "";
-                        ClientToServerData data = null;
                         // Keys are expected as "<prefix>:<id>". A key without a ':' is passed over,
                         // and the later entries are still written.
-                        string[] keys = datas.Keys[i].Split(':');
+                        string[] keys = datas.Keys[i].Split(keySplite);
                         if (keys.Length < 2)
                             continue;
-                        id = keys[1];
-                        data = datas.Values[i];
+                        string id = keys[1];
+                        ClientToServerData data = datas.Values[i];
                         XmlElement xmlNode = xmlDoc.CreateElement(DataDealXmlOper.xmlNode);
                         XmlAttribute attrId = xmlDoc.CreateAttribute(DataDealXmlOper.xmlNodeAtrrID);
                         // Round-trips through ulong, so a non-numeric id throws and aborts the
@@ -1056,7 +1053,7 @@ namespace DataSyncDealXml
             string folderPath = BaseInfo.BasePath + "DataXml\\" + cacheSplitXmlFoldName;
             DirectoryInfo dirs = new DirectoryInfo(folderPath);
 
-            FileInfo[] files = dirs.GetFiles(("*" + xmlType));
+            FileInfo[] files = dirs.GetFiles("*" + xmlType);
             // An empty folder returns here. If the folder itself is missing, GetFiles throws to
             // the caller.
             if (files.Length == 0)
@@ -1250,7 +1247,7 @@ namespace DataSyncDealXml
                     DirectoryInfo dirs = new DirectoryInfo(backupFolderName);
                     // Matches only the numbered current files ("<n>.SyncData<ip>.xml"), not the
                     // timestamped history files.
-                    FileInfo[] currentFiles = dirs.GetFiles(("*." + synDataXml + ip + xmlType));
+                    FileInfo[] currentFiles = dirs.GetFiles("*." + synDataXml + ip + xmlType);
 
                     #region 如果为空，则新建目标xml
                     // With no current file yet, one is created with this record, and count is
@@ -1646,7 +1643,7 @@ namespace DataSyncDealXml
             DirectoryInfo dirs = new DirectoryInfo(folderName);
             // The pattern is "*." + name. For TotalCount it matches "0.TotalCount.txt" to
             // "4.TotalCount.txt" and "Backup.TotalCount.txt".
-            FileInfo[] files = dirs.GetFiles(("*." + getTxt[0]));
+            FileInfo[] files = dirs.GetFiles("*." + getTxt[0]);
             files = files.OrderByDescending(GetLastWriteTime).ToArray();
 
             foreach (FileInfo item in files)
@@ -2348,7 +2345,7 @@ namespace DataSyncDealXml
 
         private static SortedList<string, ClientToServerData> GetDatasFromCacheDisconnectXmlNew(string path)
         {
-            SortedList<string, ClientToServerData> datas = new SortedList<string, ClientToServerData>(); ;
+            SortedList<string, ClientToServerData> datas = new SortedList<string, ClientToServerData>();
             lock (objDisConnect)
             {
                 try
